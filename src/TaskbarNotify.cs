@@ -59,7 +59,7 @@ namespace MelneZo
                 Rectangle? notifyRectangle = Helpers.GetNotifyIconRectangleWin7(_icon, true);
                 if (notifyRectangle != null)
                 {
-                    var scale = _menuWindow.Screens.Primary.PixelDensity;
+                    var scale = _menuWindow.Screens.Primary.Scaling;
                     // Centres the menu horizontally on the icon and places its bottom edge at the
                     // icon's top. Width and Height are scaled by the primary screen's pixel
                     // density; at density 2, X is the icon X minus 250.
@@ -69,12 +69,12 @@ namespace MelneZo
                         );
                 }
 
-                // The menu is owned by a hidden window so that it stays out of the taskbar and has
-                // an owner to attach to.
-                _menuWindow.Show(_hiddenWindowHack);
+                // Shown without an owner: Avalonia 11 refuses the hidden window as one, and
+                // ShowInTaskbar keeps the menu out of the taskbar.
+                _menuWindow.Show();
 
                 // convoluted to bring to front (only if you're clicking tray icon)
-                SwitchToThisWindow(_menuWindow.PlatformImpl.Handle.Handle, true);
+                SwitchToThisWindow(_menuWindow.TryGetPlatformHandle().Handle, true);
             };
         }
 

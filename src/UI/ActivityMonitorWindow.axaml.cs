@@ -133,12 +133,12 @@ namespace MelneZo.UI
             // Нужно определить число линий, которые влезут в консоль.
             var fontSize = term.FontSize;
             // Measured with Consolas, the same family the term TextBlock uses, so the line count
-            // matches what is drawn.
+            // matches what is drawn; where Consolas is missing both fall back to the same font.
             var typeface = new Avalonia.Media.Typeface("Consolas", FontStyle.Normal, FontWeight.Normal);
-            var glyphTypeface = FontManager.Current.GetOrAddGlyphTypeface(typeface);
-            var scale = fontSize / glyphTypeface.DesignEmHeight;
-            var lineHeight = glyphTypeface.LineHeight * scale;
-            var screenPixelDensity = this.Screens.Primary.PixelDensity;
+            var glyphTypeface = typeface.GlyphTypeface;
+            var scale = fontSize / glyphTypeface.Metrics.DesignEmHeight;
+            var lineHeight = glyphTypeface.Metrics.LineSpacing * scale;
+            var screenPixelDensity = this.Screens.Primary.Scaling;
             // Rounding to whole device pixels matches the rendered line pitch; the unrounded
             // height can overestimate how many lines fit.
             var lineHeightPixelsRounded = Math.Round(lineHeight * screenPixelDensity); // Высота каждой строки, округленная до целых пикселей.
@@ -147,7 +147,7 @@ namespace MelneZo.UI
             maxLines = (int)Math.Floor((viewportHeight * screenPixelDensity) / lineHeightPixelsRounded);
         }
 
-        protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+        protected override void OnClosing(WindowClosingEventArgs e)
         {
             base.OnClosing(e);
             if (_memoryLog != null)

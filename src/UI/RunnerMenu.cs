@@ -50,7 +50,7 @@ namespace MelneZo.UI
             AvaloniaXamlLoader.Load(this);
             this.FindControl<Border>("border").Background = new SolidColorBrush(Helpers.IsWindowsInDarkMode() ? Color.FromRgb(43, 43, 43) : Color.FromRgb(238, 238, 238));
 
-            separatorHeight = 1d / Screens.Primary.PixelDensity;
+            separatorHeight = 1d / Screens.Primary.Scaling;
             borderThickness = new Thickness(separatorHeight);
 
             menu1 = this.FindControl<ListBox>("menu1");

@@ -1,0 +1,36 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace MelneZo
+{
+    /// <summary>
+    /// Win32 calls. Off Windows (Mono) user32 and shell32 are not there, so the wrappers do nothing.
+    /// </summary>
+    static class NativeMethods
+    {
+        public static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct RECT { public int left, top, right, bottom; }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct NOTIFYICONIDENTIFIER
+        {
+            public uint cbSize;
+            public IntPtr hWnd;
+            public uint uID;
+            public Guid guidItem;
+        }
+
+        [DllImport("shell32.dll")]
+        public static extern int Shell_NotifyIconGetRect(ref NOTIFYICONIDENTIFIER identifier, out RECT iconLocation);
+
+        [DllImport("user32.dll", EntryPoint = "SwitchToThisWindow")]
+        static extern void SwitchToThisWindowWin32(IntPtr hWnd, bool fAltTab);
+
+        public static void SwitchToThisWindow(IntPtr hWnd, bool fAltTab)
+        {
+            if (IsWindows) SwitchToThisWindowWin32(hWnd, fAltTab);
+        }
+    }
+}
