@@ -6,6 +6,7 @@ using Avalonia.Threading;
 using MelneZo.API;
 using MelneZo.UI;
 using System;
+using System.Diagnostics;
 
 namespace MelneZo
 {
@@ -31,13 +32,58 @@ namespace MelneZo
                 _tray = new TaskbarNotify { State = TaskbarNotify.RunnerState.Idle };
                 desktop.Exit += (s, e) => _tray.Dispose();
                 Runner.StateChanged += state => Dispatcher.UIThread.Post(() => _tray.State = state);
-                _tray.Menu.OnShowActivityMonitor += (s, e) => ShowActivityMonitor();
+                JoinMenu(_tray.Menu);
+
+                // With Watchdog on, a crash starts the program again before this one ends.
+                AppDomain.CurrentDomain.UnhandledException += (s, e) =>
+                {
+                    if (Settings.Watchdog)
+                        Process.Start(new ProcessStartInfo(typeof(App).Assembly.Location) { UseShellExecute = false });
+                };
 
                 // Windows Forms' queue is pumped from Avalonia's loop so that the tray icons get their clicks.
                 new DispatcherTimer(TimeSpan.FromMilliseconds(100), DispatcherPriority.Background,
                     (s, e) => System.Windows.Forms.Application.DoEvents()).Start();
+                CheckForUpdates();
             }
             base.OnFrameworkInitializationCompleted();
+        }
+
+        /// <summary>Joins the tray menu's items to the program.</summary>
+        internal void JoinMenu(RunnerMenu menu)
+        {
+            menu.GetVersion = () => typeof(App).Assembly.GetName().Version.ToString(3);
+            menu.GetAutostartState = Helpers.IsAutostartEnabled;
+            menu.GetWatchdogState = () => Settings.Watchdog;
+            menu.OnShowActivityMonitor += (s, e) => ShowActivityMonitor();
+            menu.OnShowPrecerences += (s, e) => new DebugWindow(Settings).Show();
+            menu.OnToggleAutostart += (s, e) => Helpers.SetAutostart(!Helpers.IsAutostartEnabled());
+            menu.OnToggleWatchdog += (s, e) =>
+            {
+                Settings.Watchdog = !Settings.Watchdog;
+                Settings.Save("settings.json");
+            };
+            menu.OnShutdown += (s, e) => (ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.Shutdown();
+        }
+
+        /// <summary>Installs a newer release from the update channel's feed; what it finds goes into the log.</summary>
+        async void CheckForUpdates()
+        {
+            try
+            {
+                Updater.Integration();
+                using (var updater = new Updater())
+                {
+                    if (!await updater.NewVersion())
+                        Log.AddLine("MelneZo is up to date");
+                    else
+                        Log.AddLine(await updater.Update() ? "Update installed" : "No update installed");
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.AddLine("Update check failed: " + ex.Message);
+            }
         }
 
         internal ActivityMonitorWindow ShowActivityMonitor()

@@ -29,6 +29,26 @@ namespace MelneZo
             return rect.IsEmpty && !returnIfHidden ? (Rectangle?)null : rect;
         }
 
+        const string RunKey = @"Software\Microsoft\Windows\CurrentVersion\Run";
+
+        /// <summary>Whether the user's Run key starts the program with the system.</summary>
+        public static bool IsAutostartEnabled()
+        {
+            using (var key = Registry.CurrentUser.OpenSubKey(RunKey))
+                return key?.GetValue("MelneZo") != null;
+        }
+
+        public static void SetAutostart(bool enabled)
+        {
+            using (var key = Registry.CurrentUser.CreateSubKey(RunKey))
+            {
+                if (enabled)
+                    key.SetValue("MelneZo", $"\"{typeof(Helpers).Assembly.Location}\"");
+                else
+                    key.DeleteValue("MelneZo", false);
+            }
+        }
+
         public static bool IsWindowsInDarkMode()
         {
             var value = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Themes\Personalize", "AppsUseLightTheme", null);

@@ -4,7 +4,8 @@ using System.Runtime.InteropServices;
 namespace MelneZo
 {
     /// <summary>
-    /// Win32 calls. Off Windows (Mono) user32 and shell32 are not there, so the wrappers do nothing.
+    /// Win32 calls. Off Windows (Mono) user32 and shell32 are not there: the shell's rectangle is
+    /// unknown, and the X server's input focus stands for SwitchToThisWindow.
     /// </summary>
     static class NativeMethods
     {
@@ -28,9 +29,26 @@ namespace MelneZo
         [DllImport("user32.dll", EntryPoint = "SwitchToThisWindow")]
         static extern void SwitchToThisWindowWin32(IntPtr hWnd, bool fAltTab);
 
+        [DllImport("libX11.so.6")]
+        static extern IntPtr XOpenDisplay(IntPtr name);
+
+        [DllImport("libX11.so.6")]
+        static extern int XSetInputFocus(IntPtr display, IntPtr window, int revertTo, IntPtr time);
+
+        [DllImport("libX11.so.6")]
+        static extern int XCloseDisplay(IntPtr display);
+
+        /// <summary>Brings the window to the front and activates it.</summary>
         public static void SwitchToThisWindow(IntPtr hWnd, bool fAltTab)
         {
-            if (IsWindows) SwitchToThisWindowWin32(hWnd, fAltTab);
+            if (IsWindows)
+            {
+                SwitchToThisWindowWin32(hWnd, fAltTab);
+                return;
+            }
+            var display = XOpenDisplay(IntPtr.Zero);
+            XSetInputFocus(display, hWnd, 2 /* RevertToParent */, IntPtr.Zero /* CurrentTime */);
+            XCloseDisplay(display);
         }
     }
 }

@@ -9,6 +9,7 @@ namespace MelneZo
 
         public bool BetaChannelUpdates { get; set; }
         public bool DebugInActivity { get; set; }
+        public bool Watchdog { get; set; }
 
         /// <summary>The program's folder, which holds Assets.</summary>
         public static string DataFolder => Path.GetDirectoryName(typeof(RunnerSettings).Assembly.Location);

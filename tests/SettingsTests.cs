@@ -14,13 +14,13 @@ namespace MelneZo.Tests
             Assert.False(RunnerSettings.Load(path).BetaChannelUpdates);
             Assert.EndsWith("stable", RunnerSettings.UpdateDir);
 
-            new RunnerSettings { BetaChannelUpdates = true, DebugInActivity = true }.Save(path);
+            new RunnerSettings { BetaChannelUpdates = true, DebugInActivity = true, Watchdog = true }.Save(path);
             Assert.EndsWith("beta", RunnerSettings.UpdateDir);
             RunnerSettings.Load(Path.GetTempFileName() + "-missing");
             Assert.EndsWith("stable", RunnerSettings.UpdateDir);
 
             var loaded = RunnerSettings.Load(path);
-            Assert.True(loaded.BetaChannelUpdates && loaded.DebugInActivity);
+            Assert.True(loaded.BetaChannelUpdates && loaded.DebugInActivity && loaded.Watchdog);
             Assert.EndsWith("beta", RunnerSettings.UpdateDir);
         }
 
