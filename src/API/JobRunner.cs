@@ -62,8 +62,9 @@ namespace MelneZo.API
                         RedirectStandardError = true
                     }
                 };
-                process.OutputDataReceived += (s, e) => { if (e.Data != null) _log.AddLine(e.Data); };
-                process.ErrorDataReceived += (s, e) => { if (e.Data != null) _log.AddLine(e.Data); };
+                DataReceivedEventHandler toLog = (s, e) => { if (e.Data != null) _log.AddLine(e.Data); };
+                process.OutputDataReceived += toLog;
+                process.ErrorDataReceived += toLog;
                 process.Exited += (s, e) => Finished(process);
                 try
                 {
