@@ -82,5 +82,15 @@ namespace MelneZo.Tests
             Assert.True(Shows(window, "finished with exit code 137"));
             Assert.Equal(LastJubFailure, states.Last());
         });
+
+        [Fact]
+        public void AMonitorWithNoLogOpensAndRefreshes() => Headless.Run(() =>
+        {
+            var window = new ActivityMonitorWindow { GetIDFunc = () => "no log" };
+            window.Show();
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            Assert.Equal("no log", window.Get<Label>("idLabel").Content);
+            window.Close();
+        });
     }
 }
