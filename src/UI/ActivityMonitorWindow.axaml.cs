@@ -38,6 +38,7 @@ namespace MelneZo.UI
 
         public ActivityMonitorWindow()
         {
+            _memoryLog = new MemoryLog();
             this.InitializeComponent();
         }
 
@@ -96,11 +97,11 @@ namespace MelneZo.UI
 
             this.Get<MenuItem>("copyPureMenuItem").Click += (s, e) =>
             {
-                System.Windows.Clipboard.SetText(_memoryLog?.GetAllLinesPure() ?? "");
+                System.Windows.Clipboard.SetText(_memoryLog.GetAllLinesPure());
             };
             this.Get<MenuItem>("copyDecoratedMenuItem").Click += (s, e) =>
             {
-                System.Windows.Clipboard.SetText(_memoryLog?.GetAllLinesDecorated() ?? "");
+                System.Windows.Clipboard.SetText(_memoryLog.GetAllLinesDecorated());
             };
             this.Get<Button>("copyIdButton").Click += (s, e) =>
             {
@@ -187,11 +188,11 @@ namespace MelneZo.UI
                 }
                 // Maximum is the first line index that still fills the console, e.g. 50 lines with
                 // 20 visible gives 30; fewer lines than fit gives 0.
-                scroll.Maximum = Math.Max(0, (_memoryLog?.LineCount ?? 0) - maxLines);
+                scroll.Maximum = Math.Max(0, _memoryLog.LineCount - maxLines);
                 if (isInMax)
                     scroll.Value = scroll.Maximum;
 
-                var logRange = _memoryLog?.GetRangeDecorated((int)scroll.Value, maxLines, true) ?? new List<string>();
+                var logRange = _memoryLog.GetRangeDecorated((int)scroll.Value, maxLines, true);
 
                 var sb = new StringBuilder();
                 logRange.ForEach(l => sb.AppendLine(l));
