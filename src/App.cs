@@ -56,7 +56,7 @@ namespace MelneZo
             menu.GetAutostartState = Helpers.IsAutostartEnabled;
             menu.GetWatchdogState = () => Settings.Watchdog;
             menu.OnShowActivityMonitor += (s, e) => ShowActivityMonitor();
-            menu.OnShowPrecerences += (s, e) => new DebugWindow(Settings).Show();
+            menu.OnShowPreferences += (s, e) => new DebugWindow(Settings).Show();
             menu.OnToggleAutostart += (s, e) => Helpers.SetAutostart(!Helpers.IsAutostartEnabled());
             menu.OnToggleWatchdog += (s, e) =>
             {

@@ -23,7 +23,7 @@ namespace MelneZo.Tests
             var menu = new RunnerMenu();
             string raised = "";
             menu.OnShowActivityMonitor += (s, e) => raised += "monitor ";
-            menu.OnShowPrecerences += (s, e) => raised += "preferences ";
+            menu.OnShowPreferences += (s, e) => raised += "preferences ";
             menu.OnShutdown += (s, e) => raised += "exit ";
 
             Choose(menu, "menu1", 1);

@@ -17,7 +17,7 @@ namespace MelneZo.UI
         /// subscribes.
         /// </summary>
         public event EventHandler OnShowActivityMonitor = (object d, EventArgs e) => { };
-        public event EventHandler OnShowPrecerences = (object d, EventArgs e) => { };
+        public event EventHandler OnShowPreferences = (object d, EventArgs e) => { };
         public event EventHandler OnShowReviewAccess = (object d, EventArgs e) => { };
         public event EventHandler OnToggleAutostart = (object d, EventArgs e) => { };
         public event EventHandler OnToggleWatchdog = (object d, EventArgs e) => { };
@@ -98,7 +98,7 @@ namespace MelneZo.UI
                     OnShowActivityMonitor(this, null);
                     break;
                 case "preferences":
-                    OnShowPrecerences(this, null);
+                    OnShowPreferences(this, null);
                     break;
                 case "reviewAccess":
                     OnShowReviewAccess(this, null);
