@@ -35,7 +35,7 @@ namespace MelneZo
             }
             catch (Exception ex)
             {
-                var eventId = SentrySdk.CaptureException(new Exception("Updater integration failed on startup", ex));
+                SentrySdk.CaptureException(new Exception("Updater integration failed on startup", ex));
             }
             return result;
         }

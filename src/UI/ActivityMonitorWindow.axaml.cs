@@ -115,7 +115,7 @@ namespace MelneZo.UI
 
             term.PointerWheelChanged += (s, e) =>
             {
-                scroll.Value += -(int)Math.Sign(e.Delta.Y);
+                scroll.Value += -Math.Sign(e.Delta.Y);
                 LogContentChanged(null, null);
             };
 
